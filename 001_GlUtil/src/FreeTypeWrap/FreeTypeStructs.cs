@@ -194,7 +194,7 @@ namespace FreeTypeWrap
 
     public struct FT_SizeRec {
         public IntPtr face; // parent face object
-        public IntPtr generic; // generic pointer for client uses
+        public FT_Generic generic; // generic pointer for client uses
         public FT_Size_Metrics metrics; // size metrics
         public IntPtr intern;
     }

@@ -93,7 +93,7 @@ namespace SfmlFreeType
 
             _ftFaceN = (FT_Face)Marshal.PtrToStructure(_facePtr, typeof(FT_Face));
 
-            if ((_ftFaceN.Value.face_flags & (int)FaceFlag.Scalable) != (int)FaceFlag.Scalable)
+            if ((_ftFaceN.Value.face_flags & (int)FT_FACE_FLAGS.FT_FACE_FLAG_SCALABLE) != (int)FT_FACE_FLAGS.FT_FACE_FLAG_SCALABLE)
             {
                 FT.Done_FreeType(_libPtr);
                 Console.WriteLine("Font, initialized fom '" + fontFilePath + "' must be scalable!");
@@ -102,7 +102,7 @@ namespace SfmlFreeType
 
             FontFilePath = fontFilePath;
 
-            if ((_ftFaceN.Value.face_flags & (int)FaceFlag.HorzMetrics) != (int)FaceFlag.HorzMetrics)
+            if ((_ftFaceN.Value.face_flags & (int)FT_FACE_FLAGS.FT_FACE_FLAG_HORIZONTAL) != (int)FT_FACE_FLAGS.FT_FACE_FLAG_HORIZONTAL)
             {
                 Console.WriteLine("WARNING! The font, initialized fom '" + fontFilePath + "' is not suitable for horizontal text layout.");
                 SupportHorzText = false;
@@ -112,7 +112,7 @@ namespace SfmlFreeType
                 SupportHorzText = true;
             }
 
-            if ((_ftFaceN.Value.face_flags & (int)FaceFlag.FixedWidth) != (int)FaceFlag.FixedWidth)
+            if ((_ftFaceN.Value.face_flags & (int)FT_FACE_FLAGS.FT_FACE_FLAG_FIXED_WIDTH) != (int)FT_FACE_FLAGS.FT_FACE_FLAG_FIXED_WIDTH)
                 Monospace = false;
             else
                 Monospace = true;
@@ -345,7 +345,7 @@ namespace SfmlFreeType
                 uint index2 = FT.Get_Char_Index(_facePtr, charCode2);
 
                 FT_Vector kVector;
-                FT.Get_Kerning(_facePtr, index1, index2, (uint)FT.Kerning_Mode.Default, out kVector);
+                FT.Get_Kerning(_facePtr, index1, index2, (uint)FT_Kerning_Mode.FT_KERNING_DEFAULT, out kVector);
 
                 if (!FT.FT_IS_SCALABLE(_ftFaceN.Value))
                 {
@@ -594,10 +594,13 @@ namespace SfmlFreeType
 
                         if (gg != null)
                         {
-                            // Uploads the whole scratch bitmap, including padding and empty area,
-                            // at the excerpt origin, so pixels beyond the glyph size are
+                            // Uploads the scratch bitmap, including padding and empty area, at the
+                            // excerpt origin, cut to the texture's edge; its rows are read at the
+                            // scratch bitmap's full stride. Pixels beyond the glyph size are
                             // overwritten in the page texture as well.
-                            page.Texture.UpdateRegion(physBitmapData.Scan0, physBitmapData.Width, physBitmapData.Height, gg.TextureExcerpt.X, gg.TextureExcerpt.Y);
+                            GL.PixelStore(PixelStoreParameter.UnpackRowLength, physBitmapData.Width);
+                            page.Texture.UpdateRegion(physBitmapData.Scan0, Math.Min(physBitmapData.Width, page.Texture.PhysicalWidth - gg.TextureExcerpt.X), Math.Min(physBitmapData.Height, page.Texture.PhysicalHeight - gg.TextureExcerpt.Y), gg.TextureExcerpt.X, gg.TextureExcerpt.Y);
+                            GL.PixelStore(PixelStoreParameter.UnpackRowLength, 0);
                             page.Glyphs[charCode] = gg;  // insert compiled glyph in list
                         }
 

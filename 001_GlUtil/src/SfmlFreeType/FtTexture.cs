@@ -238,7 +238,7 @@ namespace SfmlFreeType
 			if (requestedWidth <= 0)
 				throw new ArgumentOutOfRangeException("The 'publicWidth' must be a positive value greater than 0.");
 			
-			if (requestedWidth <= 0)
+			if (requestedHeight <= 0)
 				throw new ArgumentOutOfRangeException("The 'publicHeight' must be a positive value greater than 0.");
 			
 			RequestedWidth = requestedWidth;

@@ -102,13 +102,6 @@ namespace FreeTypeWrap
         public nint    tail;  // FT_ListNode
     }
 
-    [StructLayout(LayoutKind.Sequential)]
-    public struct FT_Vector
-    {
-        public FT_Pos x;
-        public FT_Pos y;
-    }
-
     public enum FT_Glyph_Format : Int32
     {
         FT_GLYPH_FORMAT_NONE = 0,
@@ -317,7 +310,7 @@ public nint control_data;
     public struct FT_SizeRec
     {
       public nint   face; // FT_Face
-      public nint   generic; // FT_Generic
+      public FT_Generic generic;
       public FT_Size_Metrics metrics;
       public nint  intern; // FT_Size_Internal
     }

@@ -737,7 +737,7 @@ namespace SfmlFreeType
           {
             // A glyph outside the initial range is drawn into its own bitmap the size of one cell
             // plus padding on both sides, and then copied into the page texture at its assigned
-            // spot.
+            // spot, cut to the texture's edge, its rows read at the bitmap's full stride.
             Bitmap bitmap = new Bitmap( (fontPage.ColumnWidth + 2 * TEXTURE_TILE_PADDING), (fontPage.LineHeight + 2 * TEXTURE_TILE_PADDING), System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
             BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadWrite, bitmap.PixelFormat);
@@ -746,7 +746,9 @@ namespace SfmlFreeType
 
             if (geometry != null)
             {
-              fontPage.Texture.UpdateRegion(bitmapData.Scan0, bitmapData.Width, bitmapData.Height, geometry.TextureExcerpt.X, geometry.TextureExcerpt.Y);
+              GL.PixelStore(PixelStoreParameter.UnpackRowLength, bitmapData.Width);
+              fontPage.Texture.UpdateRegion(bitmapData.Scan0, Math.Min(bitmapData.Width, fontPage.Texture.PhysicalWidth - geometry.TextureExcerpt.X), Math.Min(bitmapData.Height, fontPage.Texture.PhysicalHeight - geometry.TextureExcerpt.Y), geometry.TextureExcerpt.X, geometry.TextureExcerpt.Y);
+              GL.PixelStore(PixelStoreParameter.UnpackRowLength, 0);
 
               fontPage.Glyphs.Set(chCode, geometry);
             }
