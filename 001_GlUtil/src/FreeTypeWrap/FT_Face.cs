@@ -3,8 +3,8 @@ using System.Runtime.InteropServices;
 
 namespace FreeTypeWrap {
 /// <summary>
-/// FreeType's FT_FaceRec in its native field order, up to the size object; the private fields
-/// that follow it are not read. Shared by both parts.
+/// FreeType's FT_FaceRec in its native field order, up to the size object; the fields that
+/// follow it are not read. Shared by both parts.
 /// </summary>
 public struct FT_Face {
 	public FT_Long num_faces;
