@@ -80,12 +80,34 @@ namespace GlUtil.Tests
         }
 
         [Fact]
-        public void VerticalTextStacksDownwards()
+        public void VerticalTextTakesEachGlyphAsHorizontalTextDoes()
         {
+            int alone = 0;
+            foreach (string glyph in new[] { "H", "i", "W" })
+            {
+                _face.DrawString(glyph, 28, false, 10, 10);
+                alone += Lit(ReadScreen());
+                GL.Clear(ClearBufferMask.ColorBufferBit);
+            }
             _face.TextOrientation = FtFontFace.LayoutDirection.Vertical;
-            _face.DrawString("HHH", 24, false, 10, 10);
-            Rectangle bounds = LitBounds(ReadScreen());
-            Assert.True(bounds.Height > 2 * 24 && bounds.Width <= 24, bounds.ToString());
+            _face.DrawString("HiW", 28, false, 10, 10);
+            byte[,] screen = ReadScreen();
+            Assert.Equal(alone, Lit(screen));
+            Rectangle bounds = LitBounds(screen);
+            Assert.True(bounds.Height > bounds.Width, bounds.ToString());
+        }
+
+        [Fact]
+        public void EmptyGlyphsPast255LeaveThePageAlone()
+        {
+            const string controls = "\u0001\u0002\u0003\u0004";
+            _face.DrawString(controls, 24, false, 0, 0);
+            int before = Lit(ReadScreen());
+            GL.Clear(ClearBufferMask.ColorBufferBit);
+            _face.DrawString("a\u2002b\u3000c", 24, false, 0, 0);
+            GL.Clear(ClearBufferMask.ColorBufferBit);
+            _face.DrawString(controls, 24, false, 0, 0);
+            Assert.Equal(before, Lit(ReadScreen()));
         }
     }
 }

@@ -539,7 +539,6 @@ namespace SfmlFreeType
             ushort ctrlCR = 0x000D;
 
             // Just a few.
-            float spaceDX = (float)(page.ColumnWidth + TEXTURE_TILE_PADDING) / (float)texWidth;
             float spaceDY = (float)(page.LineHeight + TEXTURE_TILE_PADDING) / (float)texHeight;
 
             // The actual rendering takes place here.
@@ -592,7 +591,7 @@ namespace SfmlFreeType
                         // The excerpt comes from FindGlyphRect with enlarging suppressed.
                         gg = CompileCharacter(page, charCode, characterSizeInPPEm, bold, outlineThickness, null, physBitmapData);
 
-                        if (gg != null)
+                        if (gg != null && gg.TextureExcerpt.Width != 0 && gg.TextureExcerpt.Height != 0)
                         {
                             // Uploads the scratch bitmap, including padding and empty area, at the
                             // excerpt origin, cut to the texture's edge; its rows are read at the
@@ -626,23 +625,22 @@ namespace SfmlFreeType
                     float u1 = (float)gg.TextureExcerpt.X / texWidth;
                     float v1 = (float)gg.TextureExcerpt.Y / texHeight;
 
-                    // Along the cross axis the texture span is a full column or line instead of
-                    // the glyph extent, matching the fixed em-sized quad edge below.
-                    float u2 = u1 + ((TextOrientation == LayoutDirection.Vertical) ? spaceDX : (float)(gg.TextureExcerpt.Width) / texWidth);
-                    float v2 = v1 + ((TextOrientation == LayoutDirection.Horizontal) ? spaceDY : (float)(gg.TextureExcerpt.Height) / texHeight);
+                    // The texture span is the glyph's width and a full line, matching the em-high
+                    // quad below, in either layout.
+                    float u2 = u1 + (float)(gg.TextureExcerpt.Width) / texWidth;
+                    float v2 = v1 + spaceDY;
 
-                    // A zero metric falls back to one em along the layout direction and half an em
-                    // across it, both in 26.6 units (<< 6 is 1 px, << 5 is half).
+                    // A zero metric width falls back to one em in vertical layout and half an em in
+                    // horizontal layout, in 26.6 units (<< 6 is 1 px, << 5 is half).
                     int glyphWidth = (gg.Metrics26Dot6.Width == 0) ? ((TextOrientation == LayoutDirection.Vertical) ? (int)characterSizeInPPEm << 6 : (int)characterSizeInPPEm << 5) : gg.Metrics26Dot6.Width;
-                    int glyphHeight = (gg.Metrics26Dot6.Height == 0) ? ((TextOrientation == LayoutDirection.Horizontal) ? (int)characterSizeInPPEm << 6 : (int)characterSizeInPPEm << 5) : gg.Metrics26Dot6.Height;
 
-                    // Bearings are only applied in horizontal layout, and the shift by 6 converts
-                    // back to whole pixels for the quad corners.
-                    long x2 = (TextOrientation == LayoutDirection.Vertical) ? (x >> 6) : (x + gg.Metrics26Dot6.HorzBearingX) >> 6;
-                    long y2 = (TextOrientation == LayoutDirection.Horizontal) ? (y >> 6) : (y + gg.Metrics26Dot6.HorzBearingY) >> 6;
+                    // The quad is placed and sized as in horizontal layout in either layout, and
+                    // the shift by 6 converts back to whole pixels for the quad corners.
+                    long x2 = (x + gg.Metrics26Dot6.HorzBearingX) >> 6;
+                    long y2 = y >> 6;
 
-                    long x1 = x2 + ((TextOrientation == LayoutDirection.Vertical) ? (long)characterSizeInPPEm : (long)(glyphWidth >> 6));
-                    long y1 = y2 + ((TextOrientation == LayoutDirection.Horizontal) ? (long)characterSizeInPPEm : (long)(glyphHeight >> 6));
+                    long x1 = x2 + (long)(glyphWidth >> 6);
+                    long y1 = y2 + (long)characterSizeInPPEm;
 
                     _fontTextureMapping.MultiQuad.Push(u1, v1, u2, v2, x2, y2, x1, y1);
 

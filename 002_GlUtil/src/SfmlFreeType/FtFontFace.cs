@@ -691,7 +691,6 @@ namespace SfmlFreeType
       const uint newLineCharacter = 10; // "\n"
       const uint carriageReturnCharacter = 13; // "\r"
 
-      float x1Rel = (fontPage.ColumnWidth + TEXTURE_TILE_PADDING) / (float)pageWidth;
       float y1Rel = (fontPage.LineHeight + TEXTURE_TILE_PADDING) / (float)pageHeight;
 
       // Any failure while building or playing the quads is written to the console and swallowed,
@@ -744,7 +743,7 @@ namespace SfmlFreeType
 
             geometry = this.CompileCharacter(fontPage, chCode, characterSizeInPPEm, bold, outlineThickness, null, bitmapData);
 
-            if (geometry != null)
+            if (geometry != null && geometry.TextureExcerpt.Width != 0 && geometry.TextureExcerpt.Height != 0)
             {
               GL.PixelStore(PixelStoreParameter.UnpackRowLength, bitmapData.Width);
               fontPage.Texture.UpdateRegion(bitmapData.Scan0, Math.Min(bitmapData.Width, fontPage.Texture.PhysicalWidth - geometry.TextureExcerpt.X), Math.Min(bitmapData.Height, fontPage.Texture.PhysicalHeight - geometry.TextureExcerpt.Y), geometry.TextureExcerpt.X, geometry.TextureExcerpt.Y);
@@ -776,20 +775,19 @@ namespace SfmlFreeType
 
           float xRel1 = (geometry.TextureExcerpt.X / (float)pageWidth);
           float yRel1 = (geometry.TextureExcerpt.Y / (float)pageHeight);
-          float xRel2 = xRel1 + (this.TextOrientation == LayoutDirection.Horizontal ? (geometry.TextureExcerpt.Width / (float)pageWidth) : x1Rel);
-          float yRel2 = yRel1 + (this.TextOrientation == LayoutDirection.Horizontal ? y1Rel : (geometry.TextureExcerpt.Height / (float)pageHeight));
+          float xRel2 = xRel1 + (geometry.TextureExcerpt.Width / (float)pageWidth);
+          float yRel2 = yRel1 + y1Rel;
 
           // A zero metric width falls back to half the size for horizontal text and the full size
           // for vertical text; the shift by 5 is half of the shift by 6.
           int glyphWidthFx6 = (geometry.Metrics26Dot6.Width == 0) ? (this.TextOrientation == LayoutDirection.Horizontal ? (int)characterSizeInPPEm << 5 : (int)characterSizeInPPEm << 6) : geometry.Metrics26Dot6.Width;
-          int glyphHeightFx6 = (geometry.Metrics26Dot6.Height == 0) ? (this.TextOrientation == LayoutDirection.Horizontal ? (int)characterSizeInPPEm << 6 : (int)characterSizeInPPEm << 5) : geometry.Metrics26Dot6.Height;
 
-          // In horizontal layout only the bearing shifts the quad sideways; the vertical side
-          // always starts at the pen line and spans the whole size.
-          long posX1 = ((this.TextOrientation == LayoutDirection.Horizontal) ? (currentHorzPenPosInPx + geometry.Metrics26Dot6.HorzBearingX) >> 6 : (currentHorzPenPosInPx >> 6));
-          long posY1 = ((this.TextOrientation == LayoutDirection.Horizontal) ? (currentVertPenPosInPx >> 6) : (currentVertPenPosInPx + geometry.Metrics26Dot6.HorzBearingY) >> 6);
-          long posX2 = posX1 + (this.TextOrientation == LayoutDirection.Horizontal ? (glyphWidthFx6 >> 6) : characterSizeInPPEm);
-          long posY2 = posY1 + (this.TextOrientation == LayoutDirection.Horizontal ? characterSizeInPPEm : (glyphHeightFx6 >> 6));
+          // In either layout the bearing shifts the quad sideways; the vertical side always starts
+          // at the pen line and spans the whole size.
+          long posX1 = (currentHorzPenPosInPx + geometry.Metrics26Dot6.HorzBearingX) >> 6;
+          long posY1 = currentVertPenPosInPx >> 6;
+          long posX2 = posX1 + (glyphWidthFx6 >> 6);
+          long posY2 = posY1 + characterSizeInPPEm;
           
           this._fontTextureMapping.MultiQuad.Push(xRel1, yRel1, xRel2, yRel2, posX1, posY1, posX2, posY2);
           
