@@ -28,8 +28,7 @@ static class Program
                 Size drawn = face.DrawString(args[1], sizeInPx, false, 10, 10);
                 if (!printed)
                 {
-                    // DrawString returns 26.6 fixed point: 64 units a pixel.
-                    Console.WriteLine("DrawString returned " + (drawn.Width >> 6) + " x " + (drawn.Height >> 6) + " px");
+                    Console.WriteLine("DrawString returned " + drawn.Width + " x " + drawn.Height + " px");
                     printed = true;
                 }
                 window.SwapBuffers();

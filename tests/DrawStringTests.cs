@@ -22,14 +22,14 @@ namespace GlUtil.Tests
             GL.Clear(ClearBufferMask.ColorBufferBit);
 
             Size size = _face.DrawString("A\nB", 24, false, 40, 30);
-            Assert.Equal((40 << 6) + System.Math.Max(a.Width, b.Width), size.Width);
-            Assert.Equal(2 * (24 << 6), size.Height);
+            Assert.Equal(System.Math.Max(a.Width, b.Width), size.Width);
+            Assert.Equal(2 * 24, size.Height);
             byte[,] screen = ReadScreen();
-            Assert.True(Lit(screen, 40, 30, 40 + a.Width / 64, 30 + 24) > 20);
-            Assert.True(Lit(screen, 40, 30 + 24, 40 + b.Width / 64, 30 + 48) > 20);
+            Assert.True(Lit(screen, 40, 30, 40 + a.Width, 30 + 24) > 20);
+            Assert.True(Lit(screen, 40, 30 + 24, 40 + b.Width, 30 + 48) > 20);
             Rectangle bounds = LitBounds(screen);
             Assert.True(bounds.Left >= 40 && bounds.Top >= 30, bounds.ToString());
-            Assert.True(bounds.Right <= size.Width / 64 + 1 && bounds.Bottom <= 30 + 48, bounds.ToString());
+            Assert.True(bounds.Right <= 40 + size.Width + 1 && bounds.Right > 40 + size.Width - 4 && bounds.Bottom <= 30 + 48, bounds.ToString());
         }
 
         [Fact]
@@ -52,7 +52,7 @@ namespace GlUtil.Tests
         {
             const string text = "АБВГДЕЖЗИЙКЛМНОПРСТУФХЦЧШЩЪЫЬЭЮЯ\nабвгдежзийклмнопрстуфхцчшщъыьэюя\nΑΒΓΔΕΖΗΘΙΚΛΜΝΞΟΠΡΣΤΥΦΧΨΩαβγδεζηθ";
             Size size = _face.DrawString(text, 24, false, 0, 0);
-            Assert.Equal(3 * (24 << 6), size.Height);
+            Assert.Equal(3 * 24, size.Height);
             byte[,] screen = ReadScreen();
             for (int line = 0; line < 3; ++line)
                 Assert.True(Lit(screen, 0, line * 24, GlWindow.Width, line * 24 + 24) > 500, "line " + line);

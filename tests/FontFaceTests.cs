@@ -83,5 +83,36 @@ namespace GlUtil.Tests
             }
             finally { FT.Done_FreeType(lib); }
         }
+
+        [Fact]
+        public void ReadsTheGlyphSlotAndStrokesItsGlyph()
+        {
+            IntPtr lib, sans, glyph, stroker;
+            Assert.Equal(FT.Err_Ok, FT.Init_FreeType(out lib));
+            try
+            {
+                Assert.Equal(FT.Err_Ok, FT.New_Face(lib, Sans, 0, out sans));
+                FT.Set_Pixel_Sizes(sans, 0u, 24u);
+                IntPtr slotPtr = ((FT_Face)Marshal.PtrToStructure(sans, typeof(FT_Face))).glyph;
+                Assert.Equal(FT.Err_Ok, FT.Load_Char(sans, (ulong)'H', FT_LOAD.FT_LOAD_RENDER));
+                var slot = (FT_GlyphSlotRec)Marshal.PtrToStructure(slotPtr, typeof(FT_GlyphSlotRec));
+                Assert.Equal(slot.metrics.width >> 6, (uint)slot.bitmap.width);
+                Assert.Equal(slot.metrics.height >> 6, (uint)slot.bitmap.rows);
+                Assert.Equal(slot.metrics.horiBearingX >> 6, (int)slot.bitmap_left);
+                Assert.Equal(slot.metrics.horiBearingY >> 6, (int)slot.bitmap_top);
+                Assert.Equal(1, (short)slot.outline.n_contours);
+
+                Assert.Equal(FT.Err_Ok, FT.Load_Char(sans, (ulong)'H', FT_LOAD.FT_LOAD_DEFAULT));
+                Assert.Equal(FT.Err_Ok, FT.Get_Glyph(slotPtr, out glyph));
+                IntPtr outlineGlyph = glyph;
+                Assert.Equal(FT.Err_Ok, FT.Stroker_New(lib, out stroker));
+                FT.Stroker_Set(stroker, default(FT_Fixed), FT_Stroker_LineCap.FT_STROKER_LINECAP_ROUND, FT_Stroker_LineJoin.FT_STROKER_LINEJOIN_ROUND, default(FT_Fixed));
+                Assert.Equal(FT.Err_Ok, FT.Glyph_Stroke(ref glyph, stroker, true));
+                Assert.NotEqual(outlineGlyph, glyph);
+                FT.Done_Glyph(glyph);
+                FT.Stroker_Done(stroker);
+            }
+            finally { FT.Done_FreeType(lib); }
+        }
     }
 }

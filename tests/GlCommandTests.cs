@@ -24,10 +24,15 @@ namespace GlUtil.Tests
             sequence.Push(new GlCmdPopMatrix());
             sequence.Push(new GlCmdMatrixMode(MatrixMode.Modelview));
 
+            var log = new System.IO.StringWriter();
+            System.IO.TextWriter stdout = Console.Out;
             for (int play = 0; play < 2; ++play)
             {
                 GL.Clear(ClearBufferMask.ColorBufferBit);
-                sequence.Play();
+                Console.SetOut(log);
+                try { sequence.Play(); }
+                finally { Console.SetOut(stdout); }
+                Assert.Equal("", log.ToString());
                 byte[,] screen = ReadScreen();
                 Assert.Equal(40 * 20, Lit(screen, 10, 20, 50, 40));
                 Assert.Equal(40 * 20, Lit(screen));
@@ -41,6 +46,7 @@ namespace GlUtil.Tests
             Assert.StartsWith(info.Major + "." + info.Minor, info.VersionName);
             Assert.NotEmpty(info.Extensions);
             Assert.Contains("GL_ARB_multitexture", info.Extensions.Keys);
+            Assert.True(info.GLEXT_framebuffer_object);
         }
     }
 }

@@ -69,16 +69,23 @@ namespace GlUtil.Tests
         }
 
         [Fact]
-        public void CopyToATallerTextureKeepsTheTexels()
+        public void CopyKeepsTheTexelsFromTheOriginAndLetsGoOfTheOldTexture()
         {
             var texture = new FtTexture(16, 16);
             texture.CreateAndBindPhysicalTexture(IntPtr.Zero);
             Upload(texture, Filled(16 * 16, 1), 16, 16, 0, 0);
             FtTexture taller = texture.Copy(16, 32, 0, 0);
             Assert.Equal(32, taller.PhysicalHeight);
+            Assert.Equal(-1, texture.Id);
             int[] texels = ReadTexture(taller);
             Assert.Equal(Filled(16 * 16, 1), new ArraySegment<int>(texels, 0, 16 * 16));
-            taller.DeletePhysicalTexture();
+
+            FtTexture part = taller.Copy(8, 8, 4, 2);
+            texels = ReadTexture(part);
+            for (int y = 0; y < 8; ++y)
+                for (int x = 0; x < 8; ++x)
+                    Assert.Equal((2 + y) * 16 + 4 + x + 1, texels[y * part.PhysicalWidth + x]);
+            part.DeletePhysicalTexture();
         }
 
         [Fact]

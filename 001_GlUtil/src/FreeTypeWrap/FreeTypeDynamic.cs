@@ -117,7 +117,7 @@ public class FT {
                                          
 	[DllImport (LIB, EntryPoint = "FT_Glyph_Stroke", CallingConvention = CallingConvention.Cdecl)]
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	public extern static int Glyph_Stroke( IntPtr glyph, IntPtr stroker, FT_Bool destroy );
+	public extern static int Glyph_Stroke( ref IntPtr glyph, IntPtr stroker, FT_Bool destroy );
 
 
 	/// <summary>

@@ -103,11 +103,11 @@ namespace FreeTypeWrap
         public FT_Fixed linearVertAdvance;
         public FT_Vector advance;
         public FT_Glyph_Format format;
-        public IntPtr bitmap;
+        public FT_Bitmap bitmap;
         public FT_Int bitmap_left;
         // this is what we need for positioning, see http://www.freetype.org/freetype2/docs/tutorial/step2.html#section-4
         public FT_Int bitmap_top;
-        public IntPtr outline;
+        public FT_Outline outline;
         public FT_UInt num_subglyphs;
         public IntPtr subglyphs;
         public IntPtr control_data;
@@ -170,7 +170,7 @@ namespace FreeTypeWrap
     //
     public struct FT_OutlineGlyphRec {
         public FT_GlyphRec root;
-        public IntPtr outline;
+        public FT_Outline outline;
     }
 
     /// <summary>

@@ -256,9 +256,10 @@ namespace GlUtil {
 		public GlCommandSequence () { _list = new List<GlCommand>(); }
 		public void Push (GlCommand cmd) { _list.Add(cmd); }
 		/// <summary>
-		/// The error check runs after every command, so a failure is reported with the type name of
-		/// the command that caused it. An empty sequence plays nothing.
+		/// The error check runs after every command outside a begin/end block, where GL forbids
+		/// it, so a failure is reported with the type name of the command that caused it, or of
+		/// the GlCmdEnd that closes its block. An empty sequence plays nothing.
 		/// </summary>
-		public void Play () { foreach (GlCommand cmd in _list) { cmd.Play(); Globals.CheckError(typeof(GlCommandSequence).Name,"Play",cmd.GetType().Name); } }
+		public void Play () { bool inBlock = false; foreach (GlCommand cmd in _list) { cmd.Play(); inBlock = (cmd is GlCmdBegin) || (inBlock && !(cmd is GlCmdEnd)); if (!inBlock) Globals.CheckError(typeof(GlCommandSequence).Name,"Play",cmd.GetType().Name); } }
 	}
 }

@@ -157,9 +157,11 @@ namespace GlUtil
 
         public bool GLEXT_framebuffer_object {
             get {
-                // Unlike the other checks this also reads the stored value, so after
-                // EnsureExtensionsInit it follows what LoadExtByName returned.
-                return Extensions.ContainsKey("GL_OES_framebuffer_object") && Extensions["GL_OES_framebuffer_object"];
+                // Desktop drivers name the ARB or EXT extension. Unlike the other checks the
+                // embedded name also reads the stored value, so after EnsureExtensionsInit it
+                // follows what LoadExtByName returned.
+                return Extensions.ContainsKey("GL_ARB_framebuffer_object") || Extensions.ContainsKey("GL_EXT_framebuffer_object")
+                    || (Extensions.ContainsKey("GL_OES_framebuffer_object") && Extensions["GL_OES_framebuffer_object"]);
             }
         }
 

@@ -557,10 +557,9 @@ namespace SfmlFreeType
 
                     if (charCode == ctrlLF)
                     {
-                        // The drawn extent is taken from the line before it resets. drawSize stays
-                        // in 26.6 units, and it is returned that way without scaling back to
-                        // pixels.
-                        drawSize.Width = Math.Max(drawSize.Width, x);
+                        // The drawn extent is taken from the line before it resets, measured from
+                        // the start. drawSize is gathered in 26.6 units and returned in pixels.
+                        drawSize.Width = Math.Max(drawSize.Width, x - (startX << 6));
                         drawSize.Height += newLineDist;
                         x = startX << 6;
                         y += newLineDist;
@@ -568,7 +567,7 @@ namespace SfmlFreeType
                     }
                     else if (charCode == ctrlCR)
                     {
-                        drawSize.Width = Math.Max(drawSize.Width, x);
+                        drawSize.Width = Math.Max(drawSize.Width, x - (startX << 6));
                         x = startX << 6;
                         continue; //goto next char, return "carriage return" is ignored
                     }
@@ -677,7 +676,7 @@ namespace SfmlFreeType
                 }
                 // Adds the last line to the extent, so even a single-line string reports one line
                 // height.
-                drawSize.Width = Math.Max(drawSize.Width, x);
+                drawSize.Width = Math.Max(drawSize.Width, x - (startX << 6));
                 drawSize.Height += newLineDist;
 
                 // Make it play!
@@ -688,8 +687,9 @@ namespace SfmlFreeType
             {
                 Console.WriteLine(e.Message);
                 Console.WriteLine(e.StackTrace);
+                throw;
             }
-            return drawSize;
+            return new Size(drawSize.Width >> 6, drawSize.Height >> 6);
         }
 
         /// <summary>

@@ -401,22 +401,25 @@ namespace SfmlFreeType
 			Globals.CheckError( typeof(FtTexture).Name, method, "GL.BindBuffer-3" );
 			
 
-			// The buffer was supplied with texel data of the size of the old texture. When
-			// the new texture is smaller than the old texture, it's supplied only with the
-			// region that fits into the new buffer. If the texture is larger, the rest stays
-			// blank.
+			// The buffer was supplied with texel data of the size of the old texture, in rows
+			// of its physical width. The new texture is supplied with the region from the
+			// origin that fits into it. If the texture is larger, the rest stays blank.
+			GL.PixelStore(PixelStoreParameter.UnpackRowLength, this.PhysicalWidth);
+			Globals.CheckError( typeof(FtTexture).Name, method, "GL.PixelStore-1" );
 			GL.TexSubImage2D(
 				TextureTarget.Texture2D,
 				0,
 				0, 0,
-				Math.Min(newWidth, this.PhysicalWidth),
-				Math.Min(newHeight, this.PhysicalHeight),
+				Math.Min(newWidth, this.PhysicalWidth - originX),
+				Math.Min(newHeight, this.PhysicalHeight - originY),
 				
 				tex2.PxFormat,
 				tex2.PxType,
-				IntPtr.Zero
+				(IntPtr)((originY * this.PhysicalWidth + originX) * _bitmapChannelCount * _bitmapChannelBytes)
 			);
 			Globals.CheckError( typeof(FtTexture).Name, method, "GL.TexSubImage2D" );
+			GL.PixelStore(PixelStoreParameter.UnpackRowLength, 0);
+			Globals.CheckError( typeof(FtTexture).Name, method, "GL.PixelStore-2" );
 			
 			// Disable transfer
 			GL.BindBuffer(BufferTarget.PixelUnpackBuffer, 0);
@@ -429,6 +432,7 @@ namespace SfmlFreeType
 			// Free texture that the caller wishes to resize.
 			GL.DeleteTextures(1, new int[]{ this.Id } );
 			Globals.CheckError( typeof(FtTexture).Name, method, "GL.DeleteTextures" );
+			this.Id = -1;
 
 			GL.Disable(EnableCap.Texture2D);
 			Globals.CheckError( typeof(FtTexture).Name, method, "GL.Disable" );

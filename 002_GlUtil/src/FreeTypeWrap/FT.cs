@@ -190,13 +190,13 @@ namespace FreeTypeWrap {
 							FT_Fixed miter_limit );
 		
 		/// <summary>
-		/// The glyph pointer is passed by value here, unlike Glyph_To_Bitmap, so the replaced
-		/// handle is not returned to the caller.
+		/// The glyph handle is replaced in place by the stroked glyph, as in Glyph_To_Bitmap; with
+		/// destroy set, the old glyph is freed by the library.
 		/// </summary>
 		[DllImport( LIB, EntryPoint = "FT_Glyph_Stroke", CallingConvention = CallingConvention.Cdecl ), SuppressUnmanagedCodeSecurity]
 		public static extern int
 		Glyph_Stroke(
-							IntPtr glyph, // pointer to FT_Glyph
+							ref IntPtr glyph, //FT_Glyph*
 							IntPtr stroker,
 							FT_Bool destroy );
 	}

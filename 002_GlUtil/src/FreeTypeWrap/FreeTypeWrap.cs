@@ -161,11 +161,11 @@ namespace FreeTypeWrap
 
       public FT_Glyph_Format   format;
 
-      public nint  bitmap;       // FT_Bitmap
+      public FT_Bitmap  bitmap;
       public FT_Int    bitmap_left;
       public FT_Int    bitmap_top;
 
-      public nint   outline;      // FT_Outline
+      public FT_Outline  outline;
 
       public FT_UInt    num_subglyphs;    // unsigned
       public nint       subglyphs;        // FT_SubGlyph
@@ -196,7 +196,7 @@ public nint control_data;
     public struct FT_OutlineGlyphRec
     {
       public FT_GlyphRec  root;
-      public nint  outline; // FT_Outline
+      public FT_Outline  outline;
     }
 
     [StructLayout(LayoutKind.Sequential)]

@@ -111,14 +111,14 @@ namespace GlUtil
 		}
 
 		/// <summary>
-		/// These test only whether the name is present, not the loaded flag; only the
-		/// framebuffer_object check also requires the flag.
+		/// These test only whether the name is present, not the loaded flag; only the embedded
+		/// GL_OES_framebuffer_object name also requires the flag.
 		/// </summary>
 		public bool GLEXT_SGIS_texture_edge_clamp { get { return Extensions.ContainsKey("GL_SGIS_texture_edge_clamp"); } }
 		public bool GLEXT_EXT_texture_edge_clamp { get { return Extensions.ContainsKey("GL_EXT_texture_edge_clamp"); } }
 		public bool GLEXT_texture_sRGB { get { return Extensions.ContainsKey("GL_EXT_texture_sRGB"); } }
 		public bool GLEXT_texture_non_power_of_two { get { return Extensions.ContainsKey("GL_ARB_texture_non_power_of_two"); } }
-		public bool GLEXT_framebuffer_object { get { return Extensions.ContainsKey("GL_OES_framebuffer_object") && Extensions["GL_OES_framebuffer_object"]; } }
+		public bool GLEXT_framebuffer_object { get { return Extensions.ContainsKey("GL_ARB_framebuffer_object") || Extensions.ContainsKey("GL_EXT_framebuffer_object") || (Extensions.ContainsKey("GL_OES_framebuffer_object") && Extensions["GL_OES_framebuffer_object"]); } }
 		public bool GLEXT_framebuffer_blit { get { return Extensions.ContainsKey("GL_EXT_framebuffer_blit"); } }
 
 		private void ProcExtsFromExtString()

@@ -693,8 +693,8 @@ namespace SfmlFreeType
 
       float y1Rel = (fontPage.LineHeight + TEXTURE_TILE_PADDING) / (float)pageHeight;
 
-      // Any failure while building or playing the quads is written to the console and swallowed,
-      // and the bounds gathered so far are returned.
+      // Any failure while building or playing the quads is written to the console and thrown on
+      // to the caller.
       try
       {
         this._fontTextureMapping.TextureId = fontPage.Texture.Id;
@@ -708,9 +708,9 @@ namespace SfmlFreeType
 
           if (chCode == newLineCharacter)
           {
-            // Bounds are gathered in 26.6 units, the same as the pen, so a caller reads pixels
-            // only after dividing by 64.
-            bounds.Width = Math.Max(bounds.Width, currentHorzPenPosInPx);
+            // Bounds are gathered from the start in 26.6 units, the same as the pen, and
+            // returned in pixels.
+            bounds.Width = Math.Max(bounds.Width, currentHorzPenPosInPx - (startX << 6));
             // Each line break adds one full character size to the height, not the font's line
             // height; 16 PPEm adds 1024 in 26.6.
             bounds.Height += sizeFx6;
@@ -723,7 +723,7 @@ namespace SfmlFreeType
 
           if (chCode == carriageReturnCharacter)
           {
-            bounds.Width = Math.Max(bounds.Width, currentHorzPenPosInPx);
+            bounds.Width = Math.Max(bounds.Width, currentHorzPenPosInPx - (startX << 6));
 
             currentHorzPenPosInPx = (int)startX << 6;
 
@@ -804,7 +804,7 @@ namespace SfmlFreeType
           }
         }
 
-        bounds.Width = Math.Max(bounds.Width, currentHorzPenPosInPx);
+        bounds.Width = Math.Max(bounds.Width, currentHorzPenPosInPx - (startX << 6));
         bounds.Height += sizeFx6;
 
         this._fontTextureMapping.Play();
@@ -813,9 +813,10 @@ namespace SfmlFreeType
       {
         Console.WriteLine(e.Message);
         Console.WriteLine(e.StackTrace);
+        throw;
       }
 
-      return bounds;
+      return new Size(bounds.Width >> 6, bounds.Height >> 6);
     }
     #endregion
 

@@ -134,8 +134,8 @@ namespace SfmlFreeType
 		}
 		
 		/// <summary>
-		/// Makes a texture of the new size holding the overlapping top-left region, then deletes
-		/// this texture's GL object. After the call this instance's Id refers to a deleted texture.
+		/// Makes a texture of the new size holding the region from the origin that fits, then
+		/// deletes this texture's GL object. After the call this instance's Id is -1.
 		/// </summary>
 		public FtTexture Copy (int newWidth, int newHeight, int originX, int originY)
         {
@@ -168,18 +168,20 @@ namespace SfmlFreeType
 			// Binding the buffer as the unpack source makes the null pointer below mean offset 0
 			// in the buffer.
 			GL.BindBuffer (BufferTarget.PixelUnpackBuffer, vbo);
-			// The copy is limited to the smaller of the two sizes in each direction. The row
-			// stride read from the buffer comes from the unpack state, so the rows only line up
-			// when the widths match.
+			// The copy is limited to the smaller of the two sizes from the origin in each
+			// direction. The rows in the buffer are this texture's physical width apart.
+			GL.PixelStore (PixelStoreParameter.UnpackRowLength, this.PhysicalWidth);
 			GL.TexSubImage2D (TextureTarget.Texture2D, 0, 0, 0, 
-			                  Math.Min(newWidth, this.PhysicalWidth), Math.Min(newHeight, this.PhysicalHeight), // copy from the smaller one!
+			                  Math.Min(newWidth, this.PhysicalWidth - originX), Math.Min(newHeight, this.PhysicalHeight - originY), // copy from the smaller one!
 			                  targetTexture.PxFormat, targetTexture.PxType,
-			                  IntPtr.Zero);
+			                  (IntPtr)((originY * this.PhysicalWidth + originX) * _bitmapChannelCount * _bitmapChannelBytes));
+			GL.PixelStore (PixelStoreParameter.UnpackRowLength, 0);
 			GL.BindBuffer (BufferTarget.PixelUnpackBuffer, 0);
 			
 			GL.DeleteBuffers (1, new int[] {vbo});
 			
 			GL.DeleteTextures (1, new int[] {this.Id}); // delete BEFORE enabled = false
+			this.Id = -1;
 			GL.Disable (EnableCap.Texture2D);
 			
 			return targetTexture;
