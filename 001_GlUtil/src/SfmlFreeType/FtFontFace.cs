@@ -197,26 +197,26 @@ namespace SfmlFreeType
                 _pages.Add(pageIndex, page);
             }
 
-            FtFontPage page2 = _pages[pageIndex];
+            FtFontPage fontPage = _pages[pageIndex];
 
 
             // One 32-bit BGRA bitmap that covers the whole page; every preloaded glyph is written
             // straight into its locked memory, then uploaded in a single call. It must stay locked
             // until the upload below reads Scan0.
-            Bitmap totalPageBitmap = new Bitmap(page2.Texture.PhysicalWidth, page2.Texture.PhysicalHeight, PixelFormat.Format32bppArgb);
+            Bitmap totalPageBitmap = new Bitmap(fontPage.Texture.PhysicalWidth, fontPage.Texture.PhysicalHeight, PixelFormat.Format32bppArgb);
             BitmapData totalPageBitmapData = null;
             totalPageBitmapData = totalPageBitmap.LockBits(new Rectangle(0, 0, totalPageBitmap.Width, totalPageBitmap.Height),
                                                        ImageLockMode.ReadWrite, 
                                                        totalPageBitmap.PixelFormat);
 
 
-            // Preloading passes suppressPageTextureReneval through CompileCharacter, so a glyph
+            // Preloading passes suppressPageTextureRenewal through CompileCharacter, so a glyph
             // that does not fit gets an empty rectangle and is not drawn, and the page is never
             // enlarged here.
             for (ushort chIndx = 0; chIndx < INITIAL_CHARACTER_RANGE; chIndx++)
             {
                 // Compile all glyph page characters into the appropriate page texture bitmap
-                CompileCharacter(page2, chIndx, characterSizeInPPEm, bold, outlineThickness, totalPageBitmapData, null);
+                CompileCharacter(fontPage, chIndx, characterSizeInPPEm, bold, outlineThickness, totalPageBitmapData, null);
             }
 
             GL.Enable(EnableCap.Texture2D);
@@ -224,7 +224,7 @@ namespace SfmlFreeType
 
             GL.Hint(HintTarget.PerspectiveCorrectionHint, HintMode.Nicest);
             // Uploads the locked bitmap memory, so this must run before UnlockBits.
-            page2.Texture.CreateAndBindPhysicalTexture(totalPageBitmapData.Scan0);
+            fontPage.Texture.CreateAndBindPhysicalTexture(totalPageBitmapData.Scan0);
 
             GL.Disable(EnableCap.Texture2D);
 
@@ -283,14 +283,14 @@ namespace SfmlFreeType
                             }
                             // Else: Write black value.
 
-                            byte* pDest3 = (byte*)(void*)allGlyphsBitmapData.Scan0 + destinationOffset + (x2 << 2);
+                            byte* pDest = (byte*)(void*)allGlyphsBitmapData.Scan0 + destinationOffset + (x2 << 2);
 
                             // Gray value copied into every channel, including alpha, so the blend
                             // in Play uses the coverage as opacity.
-                            pDest3[0] = pixelVal; // B
-                            pDest3[1] = pixelVal; // G 
-                            pDest3[2] = pixelVal; // R - render all channels equally always!
-                            pDest3[3] = pixelVal; // A
+                            pDest[0] = pixelVal; // B
+                            pDest[1] = pixelVal; // G 
+                            pDest[2] = pixelVal; // R - render all channels equally always!
+                            pDest[3] = pixelVal; // A
                         }
                     }
                 }
@@ -316,12 +316,12 @@ namespace SfmlFreeType
                             }
                             // Else: Write black value.
 
-                            byte* pDest3 = (byte*)(void*)singleGlyphBitmapData.Scan0 + destinationOffset + (x2 << 2);
+                            byte* pDest = (byte*)(void*)singleGlyphBitmapData.Scan0 + destinationOffset + (x2 << 2);
 
-                            pDest3[0] = pixelVal; // B
-                            pDest3[1] = pixelVal; // G 
-                            pDest3[2] = pixelVal; // R - render all channels equally always!
-                            pDest3[3] = pixelVal; // A
+                            pDest[0] = pixelVal; // B
+                            pDest[1] = pixelVal; // G 
+                            pDest[2] = pixelVal; // R - render all channels equally always!
+                            pDest[3] = pixelVal; // A
                         }
                     }
                 }
@@ -412,7 +412,7 @@ namespace SfmlFreeType
         // Note: The texture position and size are padded by 1 pixel on all sides 
         // to avoid artifacts at the borders. Please respect this padding and discard the border
         // pixels on all geometrical calculations and texture movements.
-        private System.Drawing.Rectangle FindGlyphRect(FtFontPage page, bool suppressPageTextureReneval, int requestedWidth, int requestedHeight, int padding)
+        private System.Drawing.Rectangle FindGlyphRect(FtFontPage page, bool suppressPageTextureRenewal, int requestedWidth, int requestedHeight, int padding)
         {
             // Adjust requested size with padding
             int newFontRowHeight = page.LineHeight + padding + padding;
@@ -445,7 +445,7 @@ namespace SfmlFreeType
             // If there is no more space, try to enlarge the page texture if this action is not blocked by the caller
             if (row == null)
             {
-                if (suppressPageTextureReneval)
+                if (suppressPageTextureRenewal)
                 {
                     Console.WriteLine("Failed to add a new character to the font: the page texture size is not allowed to enlarge.");
                     return new System.Drawing.Rectangle(padding, padding, 0, 0);
@@ -635,13 +635,13 @@ namespace SfmlFreeType
 
                     // The quad is placed and sized as in horizontal layout in either layout, and
                     // the shift by 6 converts back to whole pixels for the quad corners.
-                    long x2 = (x + gg.Metrics26Dot6.HorzBearingX) >> 6;
-                    long y2 = y >> 6;
+                    long x1 = (x + gg.Metrics26Dot6.HorzBearingX) >> 6;
+                    long y1 = y >> 6;
 
-                    long x1 = x2 + (long)(glyphWidth >> 6);
-                    long y1 = y2 + (long)characterSizeInPPEm;
+                    long x2 = x1 + (long)(glyphWidth >> 6);
+                    long y2 = y1 + (long)characterSizeInPPEm;
 
-                    _fontTextureMapping.MultiQuad.Push(u1, v1, u2, v2, x2, y2, x1, y1);
+                    _fontTextureMapping.MultiQuad.Push(u1, v1, u2, v2, x1, y1, x2, y2);
 
                     if (applyKerning)
                     {
@@ -829,19 +829,19 @@ namespace SfmlFreeType
             {
                 // Emits the corners starting at (x1, y2) in a fixed winding, pairing t2 with y2
                 // and t1 with y1.
-                for (int used2 = 0; (used2 < used); used2++)
+                for (int i = 0; (i < used); i++)
                 {
-                    GL.TexCoord2(_s1[used2], _t2[used2]);
-                    GL.Vertex2((float)_x1[used2], (float)_y2[used2]);
+                    GL.TexCoord2(_s1[i], _t2[i]);
+                    GL.Vertex2((float)_x1[i], (float)_y2[i]);
 
-                    GL.TexCoord2(_s2[used2], _t2[used2]);
-                    GL.Vertex2((float)_x2[used2], (float)_y2[used2]);
+                    GL.TexCoord2(_s2[i], _t2[i]);
+                    GL.Vertex2((float)_x2[i], (float)_y2[i]);
 
-                    GL.TexCoord2(_s2[used2], _t1[used2]);
-                    GL.Vertex2((float)_x2[used2], (float)_y1[used2]);
+                    GL.TexCoord2(_s2[i], _t1[i]);
+                    GL.Vertex2((float)_x2[i], (float)_y1[i]);
 
-                    GL.TexCoord2(_s1[used2], _t1[used2]);
-                    GL.Vertex2((float)_x1[used2], (float)_y1[used2]);
+                    GL.TexCoord2(_s1[i], _t1[i]);
+                    GL.Vertex2((float)_x1[i], (float)_y1[i]);
                 }
             }
         }

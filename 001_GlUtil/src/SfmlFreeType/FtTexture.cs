@@ -341,14 +341,14 @@ namespace SfmlFreeType
 			Globals.CheckError( typeof(FtTexture).Name, method, "GL.Enable" );
 			
 			// Create temporary OpenGL buffer to avoid overwriting risk
-			int drivenmemoryTmpId;
+			int tmpBufferId;
 			// The pixels go through a GL buffer object, so the copy stays on the server and never
 			// passes through client memory.
-			GL.GenBuffers(1, out drivenmemoryTmpId);
+			GL.GenBuffers(1, out tmpBufferId);
 			Globals.CheckError( typeof(FtTexture).Name, method, "GL.GenBuffers" );
 			
 			// Bind the new OpenGL buffer
-			GL.BindBuffer(BufferTarget.PixelPackBuffer, drivenmemoryTmpId);
+			GL.BindBuffer(BufferTarget.PixelPackBuffer, tmpBufferId);
 			Globals.CheckError( typeof(FtTexture).Name, method, "GL.BindBuffer-1" );
 			
 			// Init buffer size without mapping (no data supplied yet)
@@ -396,8 +396,8 @@ namespace SfmlFreeType
 			// into.
 			tex2.CreateAndBindPhysicalTexture( IntPtr.Zero );
 			
-			// Transfer dirty image *from* drivenmemoryTmpId *to* the new texture
-			GL.BindBuffer(BufferTarget.PixelUnpackBuffer, drivenmemoryTmpId);
+			// Transfer dirty image *from* tmpBufferId *to* the new texture
+			GL.BindBuffer(BufferTarget.PixelUnpackBuffer, tmpBufferId);
 			Globals.CheckError( typeof(FtTexture).Name, method, "GL.BindBuffer-3" );
 			
 
@@ -425,8 +425,8 @@ namespace SfmlFreeType
 			GL.BindBuffer(BufferTarget.PixelUnpackBuffer, 0);
 			Globals.CheckError( typeof(FtTexture).Name, method, "GL.BindBuffer-4" );
 			
-			// Free temp drivenmemory
-			GL.DeleteBuffers(1, new int[] { drivenmemoryTmpId } );
+			// Free the temporary buffer
+			GL.DeleteBuffers(1, new int[] { tmpBufferId } );
 			Globals.CheckError( typeof(FtTexture).Name, method, "GL.DeleteBuffers" );
 			
 			// Free texture that the caller wishes to resize.

@@ -40,57 +40,57 @@ namespace GlUtil
 			int error = (int) GL.GetError();
 			if (error == 0) {return; }
 				
-			string errorE = "Unknown error";
-			string errorD = "No description";
+			string errName = "Unknown error";
+			string errDesc = "No description";
 			
 			if (error == GL_INVALID_ENUM)
 			{
-				errorE = "GL_INVALID_ENUM";
-				errorD = "An unacceptable value has been specified for an enumerated argument.";
+				errName = "GL_INVALID_ENUM";
+				errDesc = "An unacceptable value has been specified for an enumerated argument.";
 			}
 			else if (error == GL_INVALID_VALUE)
 			{
-				errorE = "GL_INVALID_VALUE";
-				errorD = "A numeric argument is out of range.";
+				errName = "GL_INVALID_VALUE";
+				errDesc = "A numeric argument is out of range.";
 			}
 			else if (error == GL_INVALID_OPERATION)
 			{
-				errorE = "GL_INVALID_OPERATION";
-				errorD = "The specified operation is not allowed in the current state.";
+				errName = "GL_INVALID_OPERATION";
+				errDesc = "The specified operation is not allowed in the current state.";
 			}
 			else if (error == GL_STACK_OVERFLOW)
 			{
-				errorE = "GL_STACK_OVERFLOW";
-				errorD = "This command would cause a stack overflow.";
+				errName = "GL_STACK_OVERFLOW";
+				errDesc = "This command would cause a stack overflow.";
 			}
 			else if (error == GL_STACK_UNDERFLOW)
 			{
-				errorE = "GL_STACK_UNDERFLOW";
-				errorD = "This command would cause a stack underflow.";
+				errName = "GL_STACK_UNDERFLOW";
+				errDesc = "This command would cause a stack underflow.";
 			}
 			else if (error == GL_OUT_OF_MEMORY)
 			{
-				errorE = "GL_OUT_OF_MEMORY";
-				errorD = "There is not enough memory left to execute the command.";
+				errName = "GL_OUT_OF_MEMORY";
+				errDesc = "There is not enough memory left to execute the command.";
 			}
 			else if (error == GL_INVALID_FRAMEBUFFER_OPERATION)
 			{
-				errorE = "GL_INVALID_FRAMEBUFFER_OPERATION";
-				errorD = "The object bound to FRAMEBUFFER_BINDING is not 'framebuffer complete'.";
+				errName = "GL_INVALID_FRAMEBUFFER_OPERATION";
+				errDesc = "The object bound to FRAMEBUFFER_BINDING is not 'framebuffer complete'.";
 			}
 			else if (error == GL_CONTEXT_LOST)
 			{
-				errorE = "GL_CONTEXT_LOST";
-				errorD = "The context has been lost, due to a graphics card reset.";
+				errName = "GL_CONTEXT_LOST";
+				errDesc = "The context has been lost, due to a graphics card reset.";
 			}
 			else if (error == GL_TABLE_TOO_LARGE)
 			{
-				errorE = "GL_TABLE_TOO_LARGE";
-				errorD = "The exceeds the size limit. This is part of the (Architecture Review Board) ARB_imaging extension.";
+				errName = "GL_TABLE_TOO_LARGE";
+				errDesc = "The exceeds the size limit. This is part of the (Architecture Review Board) ARB_imaging extension.";
 			}
 			
 			
-			Console.WriteLine ("An internal OpenGL call failed in class '" + className + "' method '" + methodName + "' call '" + callName + "'. Error '" + errorE + "' description: " + errorD + "");
+			Console.WriteLine ("An internal OpenGL call failed in class '" + className + "' method '" + methodName + "' call '" + callName + "'. Error '" + errName + "' description: " + errDesc + "");
 		}
 
 		/// <summary>

@@ -324,14 +324,14 @@ namespace SfmlFreeType
         // maximum advance, rounded away from zero with 0.49. For example yMax 1900, max height
         // 2400 and 16 PPEm give about 13 px.
         short vertAscenderInPx = (short)(((float)(long)this._ftFaceN.Value.bbox.yMax / (float)(short)this._ftFaceN.Value.max_advance_height) * (float)characterSizeInPPEm + 0.49F);
-        short vertDescnderInPx = (short)(((float)(long)this._ftFaceN.Value.bbox.yMin / (float)(short)this._ftFaceN.Value.max_advance_height) * (float)characterSizeInPPEm - 0.49F);
-        short lineHeightInPx = (short)(vertAscenderInPx - vertDescnderInPx);
+        short vertDescenderInPx = (short)(((float)(long)this._ftFaceN.Value.bbox.yMin / (float)(short)this._ftFaceN.Value.max_advance_height) * (float)characterSizeInPPEm - 0.49F);
+        short lineHeightInPx = (short)(vertAscenderInPx - vertDescenderInPx);
 
         short horzAscenderInPx = (short)(((float)(long)this._ftFaceN.Value.bbox.xMax / (float)(short)this._ftFaceN.Value.max_advance_width) * (float)characterSizeInPPEm + 0.49F);
-        short horzDescnderInPx = (short)(((float)(long)this._ftFaceN.Value.bbox.xMin / (float)(short)this._ftFaceN.Value.max_advance_width) * (float)characterSizeInPPEm - 0.49F);
-        short columnWidthInPx = (short)(horzAscenderInPx - horzDescnderInPx);
+        short horzDescenderInPx = (short)(((float)(long)this._ftFaceN.Value.bbox.xMin / (float)(short)this._ftFaceN.Value.max_advance_width) * (float)characterSizeInPPEm - 0.49F);
+        short columnWidthInPx = (short)(horzAscenderInPx - horzDescenderInPx);
 
-        FtFontPage page = new FtFontPage(characterSizeInPPEm, vertAscenderInPx, vertDescnderInPx, lineHeightInPx, horzAscenderInPx, horzDescnderInPx, columnWidthInPx, TEXTURE_TILE_PADDING, INITIAL_CHARACTER_RANGE);
+        FtFontPage page = new FtFontPage(characterSizeInPPEm, vertAscenderInPx, vertDescenderInPx, lineHeightInPx, horzAscenderInPx, horzDescenderInPx, columnWidthInPx, TEXTURE_TILE_PADDING, INITIAL_CHARACTER_RANGE);
 
         // The page holds the initial range as 8 rows of (range + 7) / 8 cells, each cell one
         // column wide plus padding. For 256 characters, width 12 and padding 1, that is 13 * 32 +
@@ -549,13 +549,13 @@ namespace SfmlFreeType
     /// Additionally 'Texture.NextRowY' is touched and 'Texture.Rows' will be added a new Row.
     /// </summary>
     /// <param name="page">Pointer to the whole font-glyph-page-data-structure.</param>
-    /// <param name="suppressPageTextureReneval">Wether the pages texture-width and -height are replaced by the double of it's previous size(OpenGLWrapper::Texture.Width & ::Height).</param>
+    /// <param name="suppressPageTextureRenewal">Wether the pages texture-width and -height are replaced by the double of it's previous size(OpenGLWrapper::Texture.Width & ::Height).</param>
     /// <param name="requestedWidth">The width of the glyph-bitmap which needs a position in the texture.</param>
     /// <param name="requestedHeight">The height of the glyph-bitmap which needs a position in the texture.</param>
     /// <param name="padding">Around each texture-spot for a glyph-bitmap an empty 'padding'x'padding' area is reserved.</param>
     /// <returns>If there can be found a spot this method returns a variable of type OpenGLWrapper::IntRect of the 
     /// OpenGLWrapper::Texture, else the return-Rect is an empty rect which position is beginning from 'padding'.</returns>
-    private Rectangle FindGlyphRect(FtFontPage page, bool suppressPageTextureReneval, int requestedWidth, int requestedHeight, int padding)
+    private Rectangle FindGlyphRect(FtFontPage page, bool suppressPageTextureRenewal, int requestedWidth, int requestedHeight, int padding)
     {
       // Every row is one line height tall plus padding above and below, whatever the glyph's own
       // height.
@@ -591,7 +591,7 @@ namespace SfmlFreeType
       {
         // When growth is not allowed, as in every call from CompileCharacter, a full page gives a
         // zero-sized rectangle and the glyph is treated as blank.
-        if (suppressPageTextureReneval)
+        if (suppressPageTextureRenewal)
         {
           Console.WriteLine("Failed to add a new character to the font: the page texture size is not allowed to enlarge.");
           return new Rectangle(padding, padding, 0, 0);
@@ -684,14 +684,14 @@ namespace SfmlFreeType
       int pageHeight = fontPage.Texture.PhysicalHeight;
       // Pen positions are kept in 26.6 fixed point (value times 64) so that glyph advances and
       // bearings from FreeType add up without rounding; start 10 px becomes 640.
-      int currentHorzPenPosInPx = startX << 6; //26dot6 Fixed Float Format
-      int currentVertPenPosInPx = startY << 6; //26dot6 Fixed Float Format
+      int currentHorzPenPosFx6 = startX << 6; //26dot6 Fixed Float Format
+      int currentVertPenPosFx6 = startY << 6; //26dot6 Fixed Float Format
       int sizeFx6 = ((int)characterSizeInPPEm) << 6; //26dot6 Fixed Float Format
 
       const uint newLineCharacter = 10; // "\n"
       const uint carriageReturnCharacter = 13; // "\r"
 
-      float y1Rel = (fontPage.LineHeight + TEXTURE_TILE_PADDING) / (float)pageHeight;
+      float lineHeightRel = (fontPage.LineHeight + TEXTURE_TILE_PADDING) / (float)pageHeight;
 
       // Any failure while building or playing the quads is written to the console and thrown on
       // to the caller.
@@ -710,22 +710,22 @@ namespace SfmlFreeType
           {
             // Bounds are gathered from the start in 26.6 units, the same as the pen, and
             // returned in pixels.
-            bounds.Width = Math.Max(bounds.Width, currentHorzPenPosInPx - (startX << 6));
+            bounds.Width = Math.Max(bounds.Width, currentHorzPenPosFx6 - (startX << 6));
             // Each line break adds one full character size to the height, not the font's line
             // height; 16 PPEm adds 1024 in 26.6.
             bounds.Height += sizeFx6;
 
-            currentHorzPenPosInPx = (int)startX << 6;
-            currentVertPenPosInPx += sizeFx6;
+            currentHorzPenPosFx6 = (int)startX << 6;
+            currentVertPenPosFx6 += sizeFx6;
 
             continue;
           }
 
           if (chCode == carriageReturnCharacter)
           {
-            bounds.Width = Math.Max(bounds.Width, currentHorzPenPosInPx - (startX << 6));
+            bounds.Width = Math.Max(bounds.Width, currentHorzPenPosFx6 - (startX << 6));
 
-            currentHorzPenPosInPx = (int)startX << 6;
+            currentHorzPenPosFx6 = (int)startX << 6;
 
             continue;
           }
@@ -766,9 +766,9 @@ namespace SfmlFreeType
           {
             // Advance by half the font size
             if (this.TextOrientation == LayoutDirection.Horizontal)
-              currentHorzPenPosInPx += (sizeFx6 >> 1);
+              currentHorzPenPosFx6 += (sizeFx6 >> 1);
             else
-              currentVertPenPosInPx += (sizeFx6 >> 1);
+              currentVertPenPosFx6 += (sizeFx6 >> 1);
 
             continue;
           }
@@ -776,7 +776,7 @@ namespace SfmlFreeType
           float xRel1 = (geometry.TextureExcerpt.X / (float)pageWidth);
           float yRel1 = (geometry.TextureExcerpt.Y / (float)pageHeight);
           float xRel2 = xRel1 + (geometry.TextureExcerpt.Width / (float)pageWidth);
-          float yRel2 = yRel1 + y1Rel;
+          float yRel2 = yRel1 + lineHeightRel;
 
           // A zero metric width falls back to half the size for horizontal text and the full size
           // for vertical text; the shift by 5 is half of the shift by 6.
@@ -784,8 +784,8 @@ namespace SfmlFreeType
 
           // In either layout the bearing shifts the quad sideways; the vertical side always starts
           // at the pen line and spans the whole size.
-          long posX1 = (currentHorzPenPosInPx + geometry.Metrics26Dot6.HorzBearingX) >> 6;
-          long posY1 = currentVertPenPosInPx >> 6;
+          long posX1 = (currentHorzPenPosFx6 + geometry.Metrics26Dot6.HorzBearingX) >> 6;
+          long posY1 = currentVertPenPosFx6 >> 6;
           long posX2 = posX1 + (glyphWidthFx6 >> 6);
           long posY2 = posY1 + characterSizeInPPEm;
           
@@ -796,15 +796,15 @@ namespace SfmlFreeType
 
           if (this.TextOrientation == LayoutDirection.Horizontal)
           {
-            currentHorzPenPosInPx += geometry.Metrics26Dot6.HorzAdvance + (int)(long)kerning.x;
+            currentHorzPenPosFx6 += geometry.Metrics26Dot6.HorzAdvance + (int)(long)kerning.x;
           }
           else
           {
-            currentVertPenPosInPx += geometry.Metrics26Dot6.VertAdvance + (int)(long)kerning.y;
+            currentVertPenPosFx6 += geometry.Metrics26Dot6.VertAdvance + (int)(long)kerning.y;
           }
         }
 
-        bounds.Width = Math.Max(bounds.Width, currentHorzPenPosInPx - (startX << 6));
+        bounds.Width = Math.Max(bounds.Width, currentHorzPenPosFx6 - (startX << 6));
         bounds.Height += sizeFx6;
 
         this._fontTextureMapping.Play();

@@ -144,9 +144,9 @@ namespace SfmlFreeType
 			GL.Enable (EnableCap.Texture2D);
 			
 			// create pixel buffer object
-			int vbo;
-			GL.GenBuffers (1, out vbo);
-			GL.BindBuffer (BufferTarget.PixelPackBuffer, vbo);
+			int pbo;
+			GL.GenBuffers (1, out pbo);
+			GL.BindBuffer (BufferTarget.PixelPackBuffer, pbo);
 			IntPtr bufferSize = IntPtr.Zero;
 			// Allocates the pack buffer with no initial data, sized to this texture's full pixel
 			// data.
@@ -167,7 +167,7 @@ namespace SfmlFreeType
 			
 			// Binding the buffer as the unpack source makes the null pointer below mean offset 0
 			// in the buffer.
-			GL.BindBuffer (BufferTarget.PixelUnpackBuffer, vbo);
+			GL.BindBuffer (BufferTarget.PixelUnpackBuffer, pbo);
 			// The copy is limited to the smaller of the two sizes from the origin in each
 			// direction. The rows in the buffer are this texture's physical width apart.
 			GL.PixelStore (PixelStoreParameter.UnpackRowLength, this.PhysicalWidth);
@@ -178,7 +178,7 @@ namespace SfmlFreeType
 			GL.PixelStore (PixelStoreParameter.UnpackRowLength, 0);
 			GL.BindBuffer (BufferTarget.PixelUnpackBuffer, 0);
 			
-			GL.DeleteBuffers (1, new int[] {vbo});
+			GL.DeleteBuffers (1, new int[] {pbo});
 			
 			GL.DeleteTextures (1, new int[] {this.Id}); // delete BEFORE enabled = false
 			this.Id = -1;
@@ -199,8 +199,8 @@ namespace SfmlFreeType
 			textureEdgeClamp = versionInfo.GLEXT_SGIS_texture_edge_clamp || versionInfo.GLEXT_EXT_texture_edge_clamp;
 			// Prefers the SGIS enum, then the EXT one, then core ClampToEdge; all share the value
 			// 0x812F.
-			int pcClamp = !versionInfo.GLEXT_SGIS_texture_edge_clamp? (!versionInfo.GLEXT_EXT_texture_edge_clamp? (int)TextureWrapMode.ClampToEdge
-			                                                                                                   : Globals.GL_CLAMP_TO_EDGE_EXT
+			int clampMode = !versionInfo.GLEXT_SGIS_texture_edge_clamp? (!versionInfo.GLEXT_EXT_texture_edge_clamp? (int)TextureWrapMode.ClampToEdge
+			                                                                                                     : Globals.GL_CLAMP_TO_EDGE_EXT
 			                                                          						): Globals.GL_CLAMP_TO_EDGE_SGIS;
 			
 			textureSrgb = versionInfo.GLEXT_texture_sRGB;
@@ -222,9 +222,9 @@ namespace SfmlFreeType
 			GL.TexImage2D (TextureTarget.Texture2D, 0, this.PxInternalFormat, PhysicalWidth, PhysicalHeight, 0, this.PxFormat, this.PxType, data);
 			// Without an edge-clamp extension, plain Clamp is used, which may sample the border
 			// color at the edges.
-			GL.TexParameter (TextureTarget.Texture2D, TextureParameterName.TextureWrapS, !_isRepeated? (!textureEdgeClamp? (int) TextureWrapMode.Clamp: pcClamp) 
+			GL.TexParameter (TextureTarget.Texture2D, TextureParameterName.TextureWrapS, !_isRepeated? (!textureEdgeClamp? (int) TextureWrapMode.Clamp: clampMode) 
             																		              : (int) TextureWrapMode.Repeat);
-			GL.TexParameter (TextureTarget.Texture2D, TextureParameterName.TextureWrapT, !_isRepeated? (!textureEdgeClamp? (int) TextureWrapMode.Clamp: pcClamp) 
+			GL.TexParameter (TextureTarget.Texture2D, TextureParameterName.TextureWrapT, !_isRepeated? (!textureEdgeClamp? (int) TextureWrapMode.Clamp: clampMode) 
 			                                                                                  : (int) TextureWrapMode.Repeat);
             //If filtering is requested, we use GL_LINEAR, else GL_NEAREST
             GL.TexParameter (TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, !_isSmooth? (int) TextureMagFilter.Nearest: (int) TextureMagFilter.Linear);
