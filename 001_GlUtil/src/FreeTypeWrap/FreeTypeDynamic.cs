@@ -131,11 +131,11 @@ public class FT {
 	/// Each helper tests one bit of face_flags: scalable = 1, fixed sizes = 2, fixed width = 4,
 	/// kerning = 64.
 	/// </summary>
-	public static bool FT_IS_FIXED_SIZES(FT_Face face) { return (face.face_flags & (FT_Long)2L)!=0; }
-    public static bool FT_IS_FIXED_WIDTH(FT_Face face) { return (face.face_flags & (FT_Long)4L)!=0; }
-    public static bool FT_IS_SCALABLE(FT_Face face) { return (face.face_flags & (FT_Long)1L)!=0; }
+	public static bool FT_IS_FIXED_SIZES(FT_Face face) { return (face.face_flags & (long)FT_FACE_FLAGS.FT_FACE_FLAG_FIXED_SIZES)!=0; }
+    public static bool FT_IS_FIXED_WIDTH(FT_Face face) { return (face.face_flags & (long)FT_FACE_FLAGS.FT_FACE_FLAG_FIXED_WIDTH)!=0; }
+    public static bool FT_IS_SCALABLE(FT_Face face) { return (face.face_flags & (long)FT_FACE_FLAGS.FT_FACE_FLAG_SCALABLE)!=0; }
     
-    public static bool FT_HAS_KERNING(FT_Face face) { return (face.face_flags & (FT_Long)64L)!=0; }
+    public static bool FT_HAS_KERNING(FT_Face face) { return (face.face_flags & (long)FT_FACE_FLAGS.FT_FACE_FLAG_KERNING)!=0; }
 }
 
 

@@ -43,16 +43,16 @@ namespace FreeTypeWrap {
 		/// is fixed width and 64 is kerning.
 		/// </summary>
 		public static bool FT_IS_FIXED_SIZES( FT_Face face ) {
-			return !((face.face_flags & (FT_Long)2L) == 0L);
+			return !((face.face_flags & (long)FT_FACE_FLAGS.FT_FACE_FLAG_FIXED_SIZES) == 0L);
 		}
 		public static bool FT_IS_FIXED_WIDTH( FT_Face face ) {
-			return !((face.face_flags & (FT_Long)4L) == 0L);
+			return !((face.face_flags & (long)FT_FACE_FLAGS.FT_FACE_FLAG_FIXED_WIDTH) == 0L);
 		}
 		public static bool FT_IS_SCALABLE( FT_Face face ) {
-			return !((face.face_flags & (FT_Long)1L) == 0L);
+			return !((face.face_flags & (long)FT_FACE_FLAGS.FT_FACE_FLAG_SCALABLE) == 0L);
 		}
 		public static bool FT_HAS_KERNING( FT_Face face ) {
-			return !((face.face_flags & (FT_Long)64L) == 0L);
+			return !((face.face_flags & (long)FT_FACE_FLAGS.FT_FACE_FLAG_KERNING) == 0L);
 		}
 		
 		/// <summary>

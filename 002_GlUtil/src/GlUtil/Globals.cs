@@ -38,7 +38,7 @@ namespace GlUtil
 		internal static void CheckError(string className, string methodName, string callName)
 		{
 			int error = (int) GL.GetError();
-			if (error == 0) {return; }
+			if (error == GL_NO_ERROR) {return; }
 				
 			string errName = "Unknown error";
 			string errDesc = "No description";

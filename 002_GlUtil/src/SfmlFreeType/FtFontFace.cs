@@ -69,14 +69,14 @@ namespace SfmlFreeType
       }
 
       // init freetype
-      if (FreeTypeWrap.FT.Init_FreeType(out this._libPtr) != 0)
+      if (FreeTypeWrap.FT.Init_FreeType(out this._libPtr) != FreeTypeWrap.FT.Err_Ok)
       {
         Console.WriteLine("FreeType library 'libfreetype.so' can not be initialized!");
         throw new TypeLoadException(typeof(FreeTypeWrap.FT_Library).Name);
       }
 
       // load face
-      if (FreeTypeWrap.FT.New_Face(this._libPtr, fontFilePath, 0, out this._facePtr) != 0)
+      if (FreeTypeWrap.FT.New_Face(this._libPtr, fontFilePath, 0, out this._facePtr) != FreeTypeWrap.FT.Err_Ok)
       {
         // Once the library is initialised, every later failure must release it here, because
         // Dispose never runs for an object whose constructor threw.
@@ -89,7 +89,7 @@ namespace SfmlFreeType
       this._ftFaceN = (FreeTypeWrap.FT_Face)Marshal.PtrToStructure(this._facePtr, typeof(FreeTypeWrap.FT_Face));
 
       // scalable
-      if (((long)this._ftFaceN.Value.face_flags & 1) != 1)
+      if (((long)this._ftFaceN.Value.face_flags & (int)FreeTypeWrap.FT_FACE_FLAGS.FT_FACE_FLAG_SCALABLE) != (int)FreeTypeWrap.FT_FACE_FLAGS.FT_FACE_FLAG_SCALABLE)
       {
         FreeTypeWrap.FT.Done_FreeType(this._libPtr);
         Console.WriteLine("Font, initialized fom '" + fontFilePath + "' must be scalable!");
@@ -99,7 +99,7 @@ namespace SfmlFreeType
       this.FontFilePath = fontFilePath;
 
       // horizontal
-      if (((long)this._ftFaceN.Value.face_flags & 16) != 16)
+      if (((long)this._ftFaceN.Value.face_flags & (int)FreeTypeWrap.FT_FACE_FLAGS.FT_FACE_FLAG_HORIZONTAL) != (int)FreeTypeWrap.FT_FACE_FLAGS.FT_FACE_FLAG_HORIZONTAL)
       {
         Console.WriteLine("WARNING! The font, initialized fom '" + fontFilePath + "' is not suitable for horizontal text layout.");
         this.SupportHorzText = false;
@@ -110,7 +110,7 @@ namespace SfmlFreeType
       }
       
       // fixed width
-      if (((long)this._ftFaceN.Value.face_flags & 4) != 4)
+      if (((long)this._ftFaceN.Value.face_flags & (int)FreeTypeWrap.FT_FACE_FLAGS.FT_FACE_FLAG_FIXED_WIDTH) != (int)FreeTypeWrap.FT_FACE_FLAGS.FT_FACE_FLAG_FIXED_WIDTH)
       {
         this.Monospace = false;
       }
@@ -481,7 +481,7 @@ namespace SfmlFreeType
 
         FreeTypeWrap.FT_Vector v = new FreeTypeWrap.FT_Vector();
 
-        FreeTypeWrap.FT.Get_Kerning(this._facePtr, (FreeTypeWrap.FT_UInt)index_left_glyph, (FreeTypeWrap.FT_UInt)index_right_glyph, (FreeTypeWrap.FT_UInt)0u, out v);
+        FreeTypeWrap.FT.Get_Kerning(this._facePtr, (FreeTypeWrap.FT_UInt)index_left_glyph, (FreeTypeWrap.FT_UInt)index_right_glyph, (uint)FreeTypeWrap.FT_Kerning_Mode.FT_KERNING_DEFAULT, out v);
 
         if (!FreeTypeWrap.FT.FT_IS_SCALABLE(this._ftFaceN.Value))
         {
