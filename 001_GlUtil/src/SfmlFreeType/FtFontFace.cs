@@ -204,8 +204,7 @@ namespace SfmlFreeType
             // straight into its locked memory, then uploaded in a single call. It must stay locked
             // until the upload below reads Scan0.
             Bitmap totalPageBitmap = new Bitmap(fontPage.Texture.PhysicalWidth, fontPage.Texture.PhysicalHeight, PixelFormat.Format32bppArgb);
-            BitmapData totalPageBitmapData = null;
-            totalPageBitmapData = totalPageBitmap.LockBits(new Rectangle(0, 0, totalPageBitmap.Width, totalPageBitmap.Height),
+            BitmapData totalPageBitmapData = totalPageBitmap.LockBits(new Rectangle(0, 0, totalPageBitmap.Width, totalPageBitmap.Height),
                                                        ImageLockMode.ReadWrite, 
                                                        totalPageBitmap.PixelFormat);
 
@@ -283,7 +282,7 @@ namespace SfmlFreeType
                             }
                             // Else: Write black value.
 
-                            byte* pDest = (byte*)(void*)allGlyphsBitmapData.Scan0 + destinationOffset + (x2 << 2);
+                            byte* pDest = (byte*)allGlyphsBitmapData.Scan0 + destinationOffset + (x2 << 2);
 
                             // Gray value copied into every channel, including alpha, so the blend
                             // in Play uses the coverage as opacity.
@@ -316,7 +315,7 @@ namespace SfmlFreeType
                             }
                             // Else: Write black value.
 
-                            byte* pDest = (byte*)(void*)singleGlyphBitmapData.Scan0 + destinationOffset + (x2 << 2);
+                            byte* pDest = (byte*)singleGlyphBitmapData.Scan0 + destinationOffset + (x2 << 2);
 
                             pDest[0] = pixelVal; // B
                             pDest[1] = pixelVal; // G 
@@ -351,8 +350,8 @@ namespace SfmlFreeType
                 {
                     // The result is in 26.6 units, the same as the pen position in DrawString. For
                     // non-scalable faces it is cleared to zero.
-                    kVector.x *= 0;
-                    kVector.y *= 0;
+                    kVector.x = 0;
+                    kVector.y = 0;
                 }
                 return kVector;
             }
@@ -394,7 +393,7 @@ namespace SfmlFreeType
                 }
                 // Returns true only when the size could be set, so GetKerning skips the lookup on
                 // any error.
-                return err == FT.Err_Ok ? true : false;
+                return err == FT.Err_Ok;
             }
             else
             {
@@ -462,9 +461,7 @@ namespace SfmlFreeType
                     // zero-size rectangle, the same as when enlarging is suppressed.
                     if (cur_h * 2 <= FtTexture.GetMaximumSize())
                     {                        
-                        FtTexture retex = page.Texture.Copy(cur_w, cur_h * 2, 0, 0);
-                        page.Texture = null;
-                        page.Texture = retex;
+                        page.Texture = page.Texture.Copy(cur_w, cur_h * 2, 0, 0);
                     }
                     else
                     {
@@ -638,16 +635,14 @@ namespace SfmlFreeType
                     long x1 = (x + gg.Metrics26Dot6.HorzBearingX) >> 6;
                     long y1 = y >> 6;
 
-                    long x2 = x1 + (long)(glyphWidth >> 6);
-                    long y2 = y1 + (long)characterSizeInPPEm;
+                    long x2 = x1 + (glyphWidth >> 6);
+                    long y2 = y1 + characterSizeInPPEm;
 
                     _fontTextureMapping.MultiQuad.Push(u1, v1, u2, v2, x1, y1, x2, y2);
 
                     if (applyKerning)
                     {
                         FT_Vector kernPair = new FT_Vector();
-                        kernPair.x = 0;
-                        kernPair.y = 0;
                         // The first character has no left neighbour, so it is never kerned.
                         if (c > 0)
                             kernPair = GetKerning(text[c - 1], charCode, characterSizeInPPEm);

@@ -352,13 +352,12 @@ namespace SfmlFreeType
 			Globals.CheckError( typeof(FtTexture).Name, method, "GL.BindBuffer-1" );
 			
 			// Init buffer size without mapping (no data supplied yet)
-			IntPtr drivenmemoryTmpDataStore = IntPtr.Zero;
 			// With a null data pointer, BufferData only reserves storage. It is sized from the
 			// padded physical size because GetTexImage writes the whole level 0 image.
 			GL.BufferData(
 				BufferTarget.PixelPackBuffer,
 				(IntPtr)(this.RequiredMemoryUsage),
-				drivenmemoryTmpDataStore,
+				IntPtr.Zero,
 				BufferUsageHint.StreamDraw
 			);
 			Globals.CheckError( typeof(FtTexture).Name, method, "GL.BufferData" );

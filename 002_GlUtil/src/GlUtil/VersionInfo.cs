@@ -69,10 +69,10 @@ namespace GlUtil
 					_extensions.Add (name, true);
 				}
 			} else {
-				int num_extensions = (int) GL.GetInteger (GetPName.NumExtensions);
+				int num_extensions = GL.GetInteger (GetPName.NumExtensions);
 				for (int i = 0; i < num_extensions; i++)
 				{
-					string ext = (string) GL.GetString(StringNameIndexed.Extensions, i);
+					string ext = GL.GetString(StringNameIndexed.Extensions, i);
 					_extensions.Add (ext, true);
 				}
 			}

@@ -350,8 +350,7 @@ namespace SfmlFreeType
       // The whole page is drawn into one 32-bit bitmap and uploaded in one go once every glyph of
       // the range is compiled.
       Bitmap allGlyphsBitmap = new Bitmap(fontPage.Texture.PhysicalWidth, fontPage.Texture.PhysicalHeight, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-      BitmapData allGlyphsBitmapData = null;
-      allGlyphsBitmapData = allGlyphsBitmap.LockBits(new Rectangle(0, 0, allGlyphsBitmap.Width, allGlyphsBitmap.Height), ImageLockMode.ReadWrite, allGlyphsBitmap.PixelFormat);
+      BitmapData allGlyphsBitmapData = allGlyphsBitmap.LockBits(new Rectangle(0, 0, allGlyphsBitmap.Width, allGlyphsBitmap.Height), ImageLockMode.ReadWrite, allGlyphsBitmap.PixelFormat);
 
       for (ulong i = 0; i < INITIAL_CHARACTER_RANGE; ++i)
       {
@@ -485,8 +484,8 @@ namespace SfmlFreeType
 
         if (!FreeTypeWrap.FT.FT_IS_SCALABLE(this._ftFaceN.Value))
         {
-          v.x = (FreeTypeWrap.FT_Pos)((long)v.x * 0);
-          v.y = (FreeTypeWrap.FT_Pos)((long)v.y * 0);
+          v.x = 0;
+          v.y = 0;
         }
 
         return v;
@@ -607,9 +606,7 @@ namespace SfmlFreeType
 
           if (hpot * 2 <= FtTexture.GetMaximumSize())
           {
-            FtTexture tex = page.Texture.Copy(wpot, hpot * 2, 0, 0);
-            page.Texture = null;
-            page.Texture = tex;
+            page.Texture = page.Texture.Copy(wpot, hpot * 2, 0, 0);
           }
           else
           {
@@ -637,12 +634,11 @@ namespace SfmlFreeType
       // The page key packs three fields into one 64-bit value: size in the low bits, bold at bit
       // 31, outline thickness from bit 32 up. Example: size 16, bold, outline 1 gives
       // 0x1_8000_0010.
-      ulong b = (bold ? (uint)1 : (uint)0) << 31;
+      ulong b = (bold ? 1u : 0u) << 31;
       ulong os = (ulong)outlineThickness << 32;
       ulong s = characterSizeInPPEm;
 
-      ulong result = os | b | s;
-      return result;
+      return os | b | s;
     }
 
     /// <summary>
@@ -715,7 +711,7 @@ namespace SfmlFreeType
             // height; 16 PPEm adds 1024 in 26.6.
             bounds.Height += sizeFx6;
 
-            currentHorzPenPosFx6 = (int)startX << 6;
+            currentHorzPenPosFx6 = startX << 6;
             currentVertPenPosFx6 += sizeFx6;
 
             continue;
@@ -725,7 +721,7 @@ namespace SfmlFreeType
           {
             bounds.Width = Math.Max(bounds.Width, currentHorzPenPosFx6 - (startX << 6));
 
-            currentHorzPenPosFx6 = (int)startX << 6;
+            currentHorzPenPosFx6 = startX << 6;
 
             continue;
           }

@@ -147,17 +147,15 @@ namespace SfmlFreeType
 			int pbo;
 			GL.GenBuffers (1, out pbo);
 			GL.BindBuffer (BufferTarget.PixelPackBuffer, pbo);
-			IntPtr bufferSize = IntPtr.Zero;
 			// Allocates the pack buffer with no initial data, sized to this texture's full pixel
 			// data.
-			GL.BufferData (BufferTarget.PixelPackBuffer, (IntPtr)this.RequiredMemoryUsage, bufferSize, BufferUsageHint.StreamDraw);
+			GL.BufferData (BufferTarget.PixelPackBuffer, (IntPtr)this.RequiredMemoryUsage, IntPtr.Zero, BufferUsageHint.StreamDraw);
 			
 			// read pixels from the texture to pbo
 			GL.BindTexture (TextureTarget.Texture2D, this.Id);
-			IntPtr data = IntPtr.Zero;
 			// With a pack buffer bound, the last argument is an offset into that buffer, not a
 			// client pointer, so zero writes to the buffer start.
-			GL.GetTexImage (TextureTarget.Texture2D, 0, this.PxFormat, this.PxType, data);
+			GL.GetTexImage (TextureTarget.Texture2D, 0, this.PxFormat, this.PxType, IntPtr.Zero);
 			GL.BindBuffer (BufferTarget.PixelPackBuffer, 0);
 			
 			// create new texture and bind it as the active

@@ -3,8 +3,6 @@ namespace GlUtil.Private
     using System;
     using OpenTK.Graphics.OpenGL;
 
-    using OTK4 = OpenTK.Graphics.OpenGL.GL;
-
     /// <summary>
     /// A default instance starts with refCount zero; copies of the struct count separately.
     /// </summary>
